@@ -1,0 +1,64 @@
+using System;
+using System.Collections.ObjectModel;
+using DevExpress.Maui.Scheduler.Internal;
+
+namespace DevExpress.Maui.Scheduler {
+    public enum AppointmentType { Normal, Pattern, Occurrence, ChangedOccurrence, DeletedOccurrence }
+    /// <summary>
+    /// An appointment. Start and End are kept in the local zone; Interval is that span in the
+    /// storage's operation zone.
+    /// </summary>
+    public class AppointmentItem : SourceObjectContainer {
+        readonly SchedulerDataStorage storage;
+        internal AppointmentItem(SchedulerDataStorage storage) {
+            this.storage = storage;
+            Reminders = new ObservableCollection<Reminder>();
+            Reminders.CollectionChanged += (sender, e) => storage.RaiseRemindersChanged();
+        }
+        public DateTime Start { get => GetValue<DateTime>(nameof(Start)); set => SetValue(nameof(Start), value); }
+        public DateTime End { get => GetValue<DateTime>(nameof(End)); set => SetValue(nameof(End), value); }
+        public bool AllDay { get => GetValue<bool>(nameof(AllDay)); set => SetValue(nameof(AllDay), value); }
+        public string Subject { get => GetValue<string>(nameof(Subject)); set => SetValue(nameof(Subject), value); }
+        public object LabelId { get => GetValue<object>(nameof(LabelId)); set => SetValue(nameof(LabelId), value); }
+        public object StatusId { get => GetValue<object>(nameof(StatusId)); set => SetValue(nameof(StatusId), value); }
+        public AppointmentType Type { get => GetValue<AppointmentType>(nameof(Type)); set => SetValue(nameof(Type), value); }
+        /// <summary>
+        /// The rule of a pattern.
+        /// </summary>
+        public RecurrenceInfo RecurrenceInfo { get => GetValue<RecurrenceInfo>(nameof(RecurrenceInfo)); set => SetValue(nameof(RecurrenceInfo), value); }
+        /// <summary>
+        /// The id of a pattern's rule, carried by its occurrences and exceptions.
+        /// </summary>
+        public object RecurrenceInfoId {
+            get => Type == AppointmentType.Pattern && RecurrenceInfo != null ? RecurrenceInfo.Id : GetValue<object>(nameof(RecurrenceInfoId));
+            set => SetValue(nameof(RecurrenceInfoId), value);
+        }
+        public int RecurrenceIndex { get => GetValue<int>(nameof(RecurrenceIndex)); set => SetValue(nameof(RecurrenceIndex), value); }
+        public ObservableCollection<Reminder> Reminders { get; }
+        public DateTimeRange Interval => new DateTimeRange(ToOperationTime(Start), ToOperationTime(End));
+        DateTime ToOperationTime(DateTime dateTime) {
+            return storage.TimeZoneEngine.ToOperationTime(dateTime, TimeZoneEngine.Local.Id);
+        }
+        protected override void OnPropertyChanged(string name) {
+            storage.RaiseItemPropertyChanged(new ItemPropertyChangedEventArgs(this, name));
+            storage.QueueApplyChangesForEachView(SchedulerChangeActions.StorageAppointmentsChanged);
+        }
+    }
+    /// <summary>
+    /// An alert at TimeBeforeStart before an appointment starts.
+    /// </summary>
+    public class Reminder {
+        public Guid Guid { get; } = Guid.NewGuid();
+        public TimeSpan TimeBeforeStart { get; set; }
+    }
+    public class TriggeredReminder {
+        internal TriggeredReminder(AppointmentItem appointment, Reminder reminder, DateTime alertTime) {
+            Appointment = appointment;
+            Reminder = reminder;
+            AlertTime = alertTime;
+        }
+        public AppointmentItem Appointment { get; }
+        public Reminder Reminder { get; }
+        public DateTime AlertTime { get; }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Threading;
+
+namespace DevExpress.Maui.Scheduler.Internal {
+	class Locker {
+		int lockCount;
+		public bool IsLocked => lockCount > 0;
+		public void DoLockedAction(Action action) {
+			lockCount++;
+			try {
+				action();
+			} finally {
+				lockCount--;
+			}
+		}
+		public void DoLockedActionIfNotLocked(Action action) {
+			if(!IsLocked)
+				DoLockedAction(action);
+		}
+	}
+	/// <summary>
+	/// Calls back each interval until the callback returns false or is collected: the callback is
+	/// held weakly, so the timer ends with the object that keeps it.
+	/// </summary>
+	class TimerWrapper {
+		readonly TimeSpan interval;
+		readonly WeakReference<Func<bool>> callback;
+		Timer timer;
+		public TimerWrapper(TimeSpan interval, Func<bool> callback) {
+			this.interval = interval;
+			this.callback = new WeakReference<Func<bool>>(callback);
+		}
+		public void Start() {
+			timer = new Timer(x => OnTick(), null, interval, interval);
+		}
+		void OnTick() {
+			if(!callback.TryGetTarget(out Func<bool> target) || !target())
+				timer.Dispose();
+		}
+	}
+}

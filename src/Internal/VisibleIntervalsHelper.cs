@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DevExpress.Maui.Scheduler.Internal {
+	static class DaysHelper {
+		public static bool IsWorkDay(DayOfWeek day, WeekDays workDays) {
+			return (workDays & ToWeekDays(day)) != 0;
+		}
+		/// <summary>
+		/// Each date moves to the nearest work day before it; with no work day at all it stays.
+		/// </summary>
+		public static List<DateTime> TryShiftToPrevWorkDay(IEnumerable<DateTime> dates, WeekDays workDays) {
+			return dates.Select(x => ShiftToWorkDay(x, workDays, -1)).ToList();
+		}
+		public static List<DateTime> TryShiftToNextWorkDay(IEnumerable<DateTime> dates, WeekDays workDays) {
+			return dates.Select(x => ShiftToWorkDay(x, workDays, 1)).ToList();
+		}
+		static WeekDays ToWeekDays(DayOfWeek day) {
+			return (WeekDays)(1 << (int)day);
+		}
+		static DateTime ShiftToWorkDay(DateTime date, WeekDays workDays, int step) {
+			if(!Enum.GetValues<DayOfWeek>().Any(x => IsWorkDay(x, workDays)))
+				return date;
+			do {
+				date = date.AddDays(step);
+			} while(!IsWorkDay(date.DayOfWeek, workDays));
+			return date;
+		}
+	}
+	static class VisibleIntervalsHelper {
+		public static DateTimeRangeCollection CreateDaysIntervals(IEnumerable<DateTime> dates) {
+			var result = new DateTimeRangeCollection();
+			foreach(DateTime date in dates)
+				result.Add(new DateTimeRange(date.Date, date.Date.AddDays(1)));
+			return result;
+		}
+		public static DateTimeRangeCollection CreateWeekIntervals(DateTime date, DayOfWeek firstDayOfWeek) {
+			return CreateDaysIntervals(GetWeekDates(date, firstDayOfWeek, 1));
+		}
+		public static DateTimeRangeCollection CreateWorkWeekIntervals(DateTime date, DayOfWeek firstDayOfWeek, WeekDays workDays) {
+			return CreateDaysIntervals(GetWeekDates(date, firstDayOfWeek, 1).Where(x => DaysHelper.IsWorkDay(x.DayOfWeek, workDays)));
+		}
+		public static DateTimeRangeCollection CreateMonthIntervals(DateTime date, int weekCount, DayOfWeek firstDayOfWeek) {
+			return CreateDaysIntervals(GetWeekDates(date, firstDayOfWeek, weekCount));
+		}
+		public static void Update(ViewBase view, DateTime start) {
+			view.Start = start;
+		}
+		static IEnumerable<DateTime> GetWeekDates(DateTime date, DayOfWeek firstDayOfWeek, int weekCount) {
+			DateTime weekStart = date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7));
+			return Enumerable.Range(0, weekCount * 7).Select(x => weekStart.AddDays(x));
+		}
+	}
+}
