@@ -11,14 +11,14 @@ namespace DevExpress.Maui.Scheduler {
 		public WeekViewActualAppearance ActualAppearance { get; }
 		internal override void NavigateForward(int delta) {
 			DateTime nextStart = Start;
-			// The step is the whole-day length of the current visible interval, so a 7-day week
+			// The step is the current visible interval's length rounded up to whole days, so a 7-day week
 			// moves 7 days. The later .Date drops any time of day from Start.
-			nextStart = nextStart.Add(TimeSpan.FromDays(ActualVisibleIntervals.Interval.Duration.Days));
+			nextStart = nextStart.Add(TimeSpan.FromDays(Math.Ceiling(ActualVisibleIntervals.Interval.Duration.TotalDays)));
 			ShiftStartAndCellSelection(nextStart.Date);
 		}
 		internal override void NavigateBackward(int delta) {
 			DateTime nextStart = Start;
-			nextStart = nextStart.Add(-TimeSpan.FromDays(ActualVisibleIntervals.Interval.Duration.Days));
+			nextStart = nextStart.Add(-TimeSpan.FromDays(Math.Ceiling(ActualVisibleIntervals.Interval.Duration.TotalDays)));
 			ShiftStartAndCellSelection(nextStart.Date);
 		}
 		/// <summary>
