@@ -65,9 +65,10 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 		List<DateTimeRange> CreateTimeCells(DateTimeRange interval) {
 			var cells = new List<DateTimeRange>();
-			for(DateTime start = interval.Start; start < interval.End; start += view.TimeScale) {
-				DateTime end = start + view.TimeScale;
-				cells.Add(new DateTimeRange(start, end < interval.End ? end : interval.End));
+			for(DateTime start = interval.Start; start < interval.End;) {
+				DateTime end = interval.End - start > view.TimeScale ? start + view.TimeScale : interval.End;
+				cells.Add(new DateTimeRange(start, end));
+				start = end;
 			}
 			return cells;
 		}

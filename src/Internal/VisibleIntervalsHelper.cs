@@ -32,7 +32,7 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		public static DateTimeRangeCollection CreateDaysIntervals(IEnumerable<DateTime> dates) {
 			var result = new DateTimeRangeCollection();
 			foreach(DateTime date in dates)
-				result.Add(new DateTimeRange(date.Date, date.Date.AddDays(1)));
+				result.Add(new DateTimeRange(date.Date, date.Date == DateTime.MaxValue.Date ? DateTime.MaxValue : date.Date.AddDays(1)));
 			return result;
 		}
 		public static DateTimeRangeCollection CreateWeekIntervals(DateTime date, DayOfWeek firstDayOfWeek) {
