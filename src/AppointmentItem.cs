@@ -9,11 +9,11 @@ namespace DevExpress.Maui.Scheduler {
     /// storage's operation zone.
     /// </summary>
     public class AppointmentItem : SourceObjectContainer {
-        readonly SchedulerDataStorage storage;
+        SchedulerDataStorage storage;
         internal AppointmentItem(SchedulerDataStorage storage) {
             this.storage = storage;
             Reminders = new ObservableCollection<Reminder>();
-            Reminders.CollectionChanged += (sender, e) => storage.RaiseRemindersChanged();
+            Reminders.CollectionChanged += (sender, e) => this.storage?.RaiseRemindersChanged();
         }
         public DateTime Start { get => GetValue<DateTime>(nameof(Start)); set => SetValue(nameof(Start), value); }
         public DateTime End { get => GetValue<DateTime>(nameof(End)); set => SetValue(nameof(End), value); }
@@ -36,10 +36,32 @@ namespace DevExpress.Maui.Scheduler {
         public int RecurrenceIndex { get => GetValue<int>(nameof(RecurrenceIndex)); set => SetValue(nameof(RecurrenceIndex), value); }
         public ObservableCollection<Reminder> Reminders { get; }
         public DateTimeRange Interval => new DateTimeRange(ToOperationTime(Start), ToOperationTime(End));
-        DateTime ToOperationTime(DateTime dateTime) {
+        internal DateTime ToOperationTime(DateTime dateTime) {
             return storage.TimeZoneEngine.ToOperationTime(dateTime, TimeZoneEngine.Local.Id);
         }
+        /// <summary>
+        /// Occurrence index of this pattern, with the pattern's values and reminders of its own. It
+        /// is given the storage last, so that making it raises no event.
+        /// </summary>
+        internal AppointmentItem CreateOccurrence(int index, DateTime start) {
+            var occurrence = new AppointmentItem(null) { Start = start, End = start + (End - Start), AllDay = AllDay, Subject = Subject, LabelId = LabelId, StatusId = StatusId,
+                Type = AppointmentType.Occurrence, RecurrenceInfoId = RecurrenceInfoId, RecurrenceIndex = index };
+            foreach(Reminder reminder in Reminders)
+                occurrence.Reminders.Add(new Reminder { TimeBeforeStart = reminder.TimeBeforeStart });
+            occurrence.storage = storage;
+            return occurrence;
+        }
+        /// <summary>
+        /// A change of a pattern drops its kept occurrences; an occurrence whose Type changes
+        /// becomes an exception and joins the storage's appointments.
+        /// </summary>
         protected override void OnPropertyChanged(string name) {
+            if(storage == null)
+                return;
+            if(Type == AppointmentType.Pattern)
+                storage.AppointmentItems.PatternController.Reset(this);
+            else if(name == nameof(Type) && storage.AppointmentItems.PatternController.Release(this))
+                storage.AppointmentItems.Add(this);
             storage.RaiseItemPropertyChanged(new ItemPropertyChangedEventArgs(this, name));
             storage.QueueApplyChangesForEachView(SchedulerChangeActions.StorageAppointmentsChanged);
         }

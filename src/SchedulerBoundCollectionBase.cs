@@ -70,6 +70,10 @@ namespace DevExpress.Maui.Scheduler {
         internal override AppointmentItem CreateItem() {
             return new AppointmentItem(Storage);
         }
+        internal override void Refresh() {
+            PatternController.Reset();
+            base.Refresh();
+        }
         protected override void OnCollectionChanged(NotifyCollectionChangedAction action, AppointmentItem item) {
             base.OnCollectionChanged(action, item);
             Storage.QueueApplyChangesForEachView(SchedulerChangeActions.StorageAppointmentsChanged);
