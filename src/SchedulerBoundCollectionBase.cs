@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
@@ -27,21 +28,31 @@ namespace DevExpress.Maui.Scheduler {
             return item;
         }
         internal object CreateSourceObject() {
-            Type type = source.GetType().GetInterfaces().FirstOrDefault(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IList<>))?.GetGenericArguments()[0];
+            Type type = source.GetType().GetInterfaces().FirstOrDefault(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(IList<>))?.GetGenericArguments()[0];
             return Activator.CreateInstance(type ?? source[0].GetType());
         }
         internal void Bind(IList source) {
             this.source = source;
             Refresh();
         }
+        /// <summary>
+        /// An object that is still in the source keeps its item.
+        /// </summary>
         internal virtual void Refresh() {
             if(!IsBound)
                 return;
+            List<T> items = Items.ToList();
             Items.Clear();
             foreach(object sourceObject in source)
-                Items.Add(CreateItem(sourceObject));
+                Items.Add(items.Find(x => x.SourceObject == sourceObject) ?? CreateItem(sourceObject));
         }
+        /// <summary>
+        /// An item added to a bound collection without a source object (an exception made from an
+        /// occurrence) is given a new one.
+        /// </summary>
         protected override void InsertItem(int index, T item) {
+            if(IsBound && item.SourceObject == null)
+                item.SourceObject = CreateSourceObject();
             base.InsertItem(index, item);
             if(IsBound && !source.Contains(item.SourceObject))
                 source.Add(item.SourceObject);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace DevExpress.Maui.Scheduler {
@@ -9,7 +10,18 @@ namespace DevExpress.Maui.Scheduler {
     /// </summary>
     public abstract class SourceObjectContainer {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        internal object SourceObject { get; set; }
+        object sourceObject;
+        /// <summary>
+        /// A source object given to an item that has values already takes them.
+        /// </summary>
+        internal object SourceObject {
+            get => sourceObject;
+            set {
+                sourceObject = value;
+                foreach(KeyValuePair<string, object> pair in values.ToList())
+                    Write(pair.Key, pair.Value);
+            }
+        }
         public object Id { get => GetValue<object>(nameof(Id)); set => SetValue(nameof(Id), value); }
         protected T GetValue<T>(string name) {
             PropertyInfo property = FindSourceProperty(name);
@@ -19,12 +31,15 @@ namespace DevExpress.Maui.Scheduler {
         protected void SetValue<T>(string name, T value) {
             if(EqualityComparer<T>.Default.Equals(GetValue<T>(name), value))
                 return;
+            Write(name, value);
+            OnPropertyChanged(name);
+        }
+        void Write(string name, object value) {
             PropertyInfo property = FindSourceProperty(name);
             if(property != null && property.CanWrite)
                 property.SetValue(SourceObject, value == null ? null : ConvertTo(value, property.PropertyType));
             else
                 values[name] = value;
-            OnPropertyChanged(name);
         }
         protected virtual void OnPropertyChanged(string name) {
         }
