@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DevExpress.Maui.Scheduler.Internal;
 
 namespace DevExpress.Maui.Scheduler {
     public enum RecurrenceType { Daily, Weekly, Monthly, Yearly }
@@ -41,15 +42,12 @@ namespace DevExpress.Maui.Scheduler {
         /// Weeks start on Sunday and are counted from the week of the start.
         /// </summary>
         IEnumerable<DateTime> GetWeeklyStarts(DateTime start) {
-            WeekDays days = WeekDays == 0 ? ToWeekDays(start) : WeekDays;
+            WeekDays days = WeekDays == 0 ? DaysHelper.ToWeekDays(start.DayOfWeek) : WeekDays;
             for(int day = 0; ; day++) {
                 DateTime date = start.AddDays(day);
-                if(day == 0 || ((int)start.DayOfWeek + day) / 7 % Interval == 0 && days.HasFlag(ToWeekDays(date)))
+                if(day == 0 || ((int)start.DayOfWeek + day) / 7 % Interval == 0 && DaysHelper.IsWorkDay(date.DayOfWeek, days))
                     yield return date;
             }
-        }
-        static WeekDays ToWeekDays(DateTime date) {
-            return (WeekDays)(1 << (int)date.DayOfWeek);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		public static List<DateTime> TryShiftToNextWorkDay(IEnumerable<DateTime> dates, WeekDays workDays) {
 			return dates.Select(x => ShiftToWorkDay(x, workDays, 1)).ToList();
 		}
-		static WeekDays ToWeekDays(DayOfWeek day) {
+		public static WeekDays ToWeekDays(DayOfWeek day) {
 			return (WeekDays)(1 << (int)day);
 		}
 		static DateTime ShiftToWorkDay(DateTime date, WeekDays workDays, int step) {
