@@ -68,12 +68,11 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 		void RaiseGesture(DateTime time, Action<SchedulerGestureEventArgs> raise) {
 			foreach(ICellContainerViewModel container in VirtualView.VisualData.AllCellContainers) {
-				DateTimeRange cell = container.Cells.FirstOrDefault(x => x.Start <= time && time < x.End);
-				if(cell.Start > time || cell.End <= time)
-					continue;
-				AppointmentViewModel appointment = container.Appointments?.FirstOrDefault(x => x.Interval.Start <= time && time < x.Interval.End);
-				raise(new SchedulerGestureEventArgs(cell, appointment?.Appointment));
-				return;
+				foreach(DateTimeRange cell in container.Cells.Where(x => x.Start <= time && time < x.End)) {
+					AppointmentViewModel appointment = container.Appointments?.FirstOrDefault(x => x.Interval.Start <= time && time < x.Interval.End);
+					raise(new SchedulerGestureEventArgs(cell, appointment?.Appointment));
+					return;
+				}
 			}
 		}
 	}

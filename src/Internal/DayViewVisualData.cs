@@ -32,8 +32,8 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 		internal override void UpdateCurrentTime() {
 			DateTime now = Now;
-			DateTimeRange today = view.ActualVisibleIntervals.FirstOrDefault(x => x.Start <= now && now < x.End);
-			CurrentTimePosition = today.Start <= now && now < today.End ? (double)(now - today.Start).Ticks / view.TimeScale.Ticks : -1;
+			CurrentTimePosition = view.ActualVisibleIntervals.Where(x => x.Start <= now && now < x.End)
+				.Select(x => (double)(now - x.Start).Ticks / view.TimeScale.Ticks).DefaultIfEmpty(-1).First();
 			UpdateTimeIndicators();
 			RecalcTimeMarkerVisibility();
 		}
