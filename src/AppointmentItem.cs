@@ -10,10 +10,11 @@ namespace DevExpress.Maui.Scheduler {
     /// </summary>
     public class AppointmentItem : SourceObjectContainer {
         SchedulerDataStorage storage;
+        bool isKeptOccurrence;
         internal AppointmentItem(SchedulerDataStorage storage) {
             this.storage = storage;
             Reminders = new ObservableCollection<Reminder>();
-            Reminders.CollectionChanged += (sender, e) => this.storage?.RaiseRemindersChanged();
+            Reminders.CollectionChanged += (sender, e) => OnRemindersChanged();
         }
         public DateTime Start { get => GetValue<DateTime>(nameof(Start)); set => SetValue(nameof(Start), value); }
         public DateTime End { get => GetValue<DateTime>(nameof(End)); set => SetValue(nameof(End), value); }
@@ -45,25 +46,38 @@ namespace DevExpress.Maui.Scheduler {
         /// </summary>
         internal AppointmentItem CreateOccurrence(int index, DateTime start) {
             var occurrence = new AppointmentItem(null) { Start = start, End = start + (End - Start), AllDay = AllDay, Subject = Subject, LabelId = LabelId, StatusId = StatusId,
-                Type = AppointmentType.Occurrence, RecurrenceInfoId = RecurrenceInfoId, RecurrenceIndex = index };
+                Type = AppointmentType.Occurrence, RecurrenceInfoId = RecurrenceInfoId, RecurrenceIndex = index, isKeptOccurrence = true };
             foreach(Reminder reminder in Reminders)
                 occurrence.Reminders.Add(new Reminder { TimeBeforeStart = reminder.TimeBeforeStart });
             occurrence.storage = storage;
             return occurrence;
         }
         /// <summary>
-        /// A change of a pattern drops its kept occurrences; an occurrence whose Type changes
-        /// becomes an exception and joins the storage's appointments.
+        /// A change of a pattern drops its kept occurrences; an occurrence made by its pattern
+        /// whose Type changes becomes an exception and joins the storage's appointments.
         /// </summary>
         protected override void OnPropertyChanged(string name) {
             if(storage == null)
                 return;
             if(Type == AppointmentType.Pattern)
                 storage.AppointmentItems.PatternController.Reset(this);
-            else if(name == nameof(Type) && storage.AppointmentItems.PatternController.Release(this))
+            else if(name == nameof(Type) && isKeptOccurrence) {
+                isKeptOccurrence = false;
+                storage.AppointmentItems.PatternController.Release(this);
                 storage.AppointmentItems.Add(this);
+            }
             storage.RaiseItemPropertyChanged(new ItemPropertyChangedEventArgs(this, name));
             storage.QueueApplyChangesForEachView(SchedulerChangeActions.StorageAppointmentsChanged);
+        }
+        /// <summary>
+        /// The kept occurrences of a pattern are made again with its new reminders.
+        /// </summary>
+        void OnRemindersChanged() {
+            if(storage == null)
+                return;
+            if(Type == AppointmentType.Pattern)
+                storage.AppointmentItems.PatternController.Reset(this);
+            storage.RaiseRemindersChanged();
         }
     }
     /// <summary>

@@ -383,9 +383,9 @@ namespace DevExpress.Maui.Scheduler
 		protected override void OnDataStorageChangedCore(SchedulerDataStorage oldValue, SchedulerDataStorage newValue)
 		{
 			base.OnDataStorageChangedCore(oldValue, newValue);
-			// A new data storage resets the top row to the work start only if TopRowTime was not
-			// set explicitly.
-			if (!IsSet(TopRowTimeProperty))
+			// Once the view is initialized, a new data storage resets the top row to the work start
+			// only if TopRowTime was not set explicitly; before that, OnInitialized does it.
+			if (VisualData != null && !IsSet(TopRowTimeProperty))
 				SetValue(TopRowTimeProperty, WorkTime.Start);
 		}
 
@@ -451,15 +451,16 @@ namespace DevExpress.Maui.Scheduler
 		/// <summary>
 		/// The cache is refreshed before ActualVisibleTime is recalculated, because ActualWorkTime
 		/// reads the cache when custom work times are on. TopRowTime follows the new work start
-		/// only while nobody has set it. Rebuild runs last so the new layout sees every value
-		/// updated above.
+		/// only while nobody has set it and the view is initialized; before that, OnInitialized
+		/// gives it the work start. Rebuild runs last so the new layout sees every value updated
+		/// above.
 		/// </summary>
 		void OnWorkTimeChanged(TimeSpanRange oldValue, TimeSpanRange newValue)
 		{
 			UpdateInnerVisibleWorkTimeCore(ActualVisibleIntervals);
 			SetActualVisibleTime(CalculateActualVisibleTime());
 			RaiseWorkTimeChanged();
-			if (!IsSet(TopRowTimeProperty))
+			if (VisualData != null && !IsSet(TopRowTimeProperty))
 				SetValue(TopRowTimeProperty, newValue.Start);
 			Rebuild();
 		}

@@ -303,12 +303,14 @@ namespace DevExpress.Maui.Scheduler {
 		}
 		void OnDataStorageChanged(SchedulerDataStorage oldStorage, SchedulerDataStorage newStorage) {
 			// The view is unregistered from the old storage before it is registered with the new
-			// one, so it is never attached to both. The subclass hook runs after both.
+			// one, so it is never attached to both. The subclass hook runs after both, then the
+			// new storage's appointments are queued for layout.
 			if(oldStorage != null)
 				oldStorage.UnregisterView(this);
 			if(newStorage != null)
 				newStorage.RegisterView(this);
 			OnDataStorageChangedCore(oldStorage, newStorage);
+			QueueApplyChanges(SchedulerChangeActions.StorageAppointmentsChanged);
 		}
 		#region IBindingContextParent
 		void IBindingContextParent.ChildChanged(Microsoft.Maui.Controls.BindableObject oldObj, Microsoft.Maui.Controls.BindableObject newObj) {

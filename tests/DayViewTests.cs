@@ -34,11 +34,18 @@ public class DayViewTests {
 		var view = new DayView { Start = DateTime.MaxValue.Date };
 		Views.Connect(view);
 		Assert.Equal(DateTime.MaxValue, view.ActualVisibleIntervals[0].End);
+		var lastWeek = new WeekView { Start = DateTime.MaxValue.Date, FirstDayOfWeek = DayOfWeek.Sunday };
+		var firstWeek = new WeekView { Start = DateTime.MinValue, FirstDayOfWeek = DayOfWeek.Sunday };
+		Views.Connect(lastWeek);
+		Views.Connect(firstWeek);
+		Assert.Equal((6, DateTime.MaxValue), (lastWeek.ActualVisibleIntervals.Count, lastWeek.ActualVisibleIntervals.Interval.End));
+		Assert.Equal((6, DateTime.MinValue), (firstWeek.ActualVisibleIntervals.Count, firstWeek.ActualVisibleIntervals.Interval.Start));
 	}
 
 	[Fact]
 	public void TopRowTimeStartsAtWorkStartAndScrollsTheLayout() {
-		var view = new DayView { Start = Monday, WorkTime = new TimeSpanRange(TimeSpan.FromHours(8), TimeSpan.FromHours(17)) };
+		var view = new DayView { DataStorage = new SchedulerDataStorage(), Start = Monday, WorkTime = new TimeSpanRange(TimeSpan.FromHours(7), TimeSpan.FromHours(17)) };
+		view.WorkTime = new TimeSpanRange(TimeSpan.FromHours(8), TimeSpan.FromHours(17));
 		Views.Connect(view);
 		Assert.Equal(TimeSpan.FromHours(8), view.TopRowTime);
 		var positions = new List<double>();

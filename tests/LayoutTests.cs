@@ -102,7 +102,8 @@ public class LayoutTests {
 		week.DataStorage = new SchedulerDataStorage();
 		Views.Add(storage, Monday.AddHours(9), H(1));
 		weekHandler.RunIdle();
-		Assert.Equal(4, weekRuns);
+		Assert.Equal(5, weekRuns);
+		Assert.Empty(week.VisualData.AllCellContainers[0].Appointments);
 	}
 
 	[Fact]

@@ -19,7 +19,9 @@ public class RecurrenceTests {
         Assert.Equal(found.Skip(1).Take(2), storage.GetOccurrencesAndExceptions(pattern, new DateTimeRange(jan5.AddDays(1), jan5.AddDays(5))));
         Assert.Same(pattern, storage.GetPattern(found[1]));
         Assert.Same(pattern, storage.GetPattern(pattern));
-        Assert.Null(storage.GetPattern(Data.Add(storage, jan5)));
+        var normal = Data.Add(storage, jan5);
+        Assert.Null(storage.GetPattern(normal));
+        Assert.Null(storage.GetOccurrenceOrException(normal, 0));
         pattern.Subject = "q";
         Assert.Equal("q", storage.GetOccurrenceOrException(pattern, 2).Subject);
     }
@@ -37,8 +39,11 @@ public class RecurrenceTests {
         Assert.Equal(new[] { changed, deleted }, storage.GetExceptions(pattern));
         Assert.Equal(new[] { changed, deleted }, storage.GetOccurrencesAndExceptions(pattern, week).Skip(1).Take(2));
         Assert.Equal(new[] { 0, 1, 3, 4, 5, 6 }, storage.GetAppointments(week).Select(x => x.RecurrenceIndex).Order());
+        var held = storage.GetOccurrenceOrException(pattern, 4);
+        storage.RefreshData();
+        storage.RemoveAppointment(held);
         storage.RemoveAppointment(changed);
-        Assert.Equal(new[] { 0, 3, 4, 5, 6 }, storage.GetAppointments(week).Select(x => x.RecurrenceIndex).Order());
+        Assert.Equal(new[] { 0, 3, 5, 6 }, storage.GetAppointments(week).Select(x => x.RecurrenceIndex).Order());
     }
 
     [Fact]
@@ -58,7 +63,9 @@ public class RecurrenceTests {
         Assert.Equal(normal.Interval.Start.AddHours(-1), next[0].AlertTime);
         Assert.Equal(new[] { normal, second }, next.Select(x => storage.FindAppointmentByReminder(x.Reminder.Guid)));
         normal.Reminders.Clear();
-        Assert.Equal(3, changes);
+        pattern.Reminders.Clear();
+        Assert.Equal(4, changes);
+        Assert.Empty(storage.GetNextReminders(2));
     }
 
     [Theory]

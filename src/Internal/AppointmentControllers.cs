@@ -43,12 +43,14 @@ namespace DevExpress.Maui.Scheduler.Internal {
         public IEnumerable<AppointmentItem> GetAppointments(object recurrenceInfoId, DateTimeRange interval) {
             AppointmentItem pattern = GetPattern(recurrenceInfoId);
             IEnumerable<AppointmentItem> exceptions = GetExceptions(recurrenceInfoId);
+            if(pattern == null)
+                return Enumerable.Empty<AppointmentItem>();
             return GetStarts(pattern, interval).Select(x => exceptions.FirstOrDefault(e => e.RecurrenceIndex == x.Key) ?? GetOccurrence(pattern, x.Key, x.Value)).ToList();
         }
         public AppointmentItem GetAppointment(object recurrenceInfoId, int recurrenceIndex) {
             AppointmentItem pattern = GetPattern(recurrenceInfoId);
             return GetExceptions(recurrenceInfoId).FirstOrDefault(x => x.RecurrenceIndex == recurrenceIndex)
-                ?? pattern.RecurrenceInfo.GetStarts(pattern.Start).Skip(recurrenceIndex).Select(x => GetOccurrence(pattern, recurrenceIndex, x)).FirstOrDefault();
+                ?? pattern?.RecurrenceInfo.GetStarts(pattern.Start).Skip(recurrenceIndex).Select(x => GetOccurrence(pattern, recurrenceIndex, x)).FirstOrDefault();
         }
         /// <summary>
         /// The occurrences of the interval that no exception replaces.
@@ -65,10 +67,10 @@ namespace DevExpress.Maui.Scheduler.Internal {
                 occurrences.Remove(key);
         }
         /// <summary>
-        /// Drops a kept occurrence that becomes an exception; false for any other item.
+        /// Drops a kept occurrence that becomes an exception.
         /// </summary>
-        internal bool Release(AppointmentItem occurrence) {
-            return occurrences.Remove(occurrences.FirstOrDefault(x => x.Value == occurrence).Key);
+        internal void Release(AppointmentItem occurrence) {
+            occurrences.Remove(occurrences.FirstOrDefault(x => x.Value == occurrence).Key);
         }
         /// <summary>
         /// The index and start of each occurrence of the pattern that intersects interval.

@@ -47,9 +47,13 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		public static void Update(ViewBase view, DateTime start) {
 			view.Start = start;
 		}
+		/// <summary>
+		/// The days of weekCount weeks from the start of the week that holds date, cut at the
+		/// calendar's first and last day.
+		/// </summary>
 		static IEnumerable<DateTime> GetWeekDates(DateTime date, DayOfWeek firstDayOfWeek, int weekCount) {
-			DateTime weekStart = date.Date.AddDays(-(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7));
-			return Enumerable.Range(0, weekCount * 7).Select(x => weekStart.AddDays(x));
+			int first = -(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7);
+			return Enumerable.Range(first, weekCount * 7).Where(x => x >= (DateTime.MinValue - date.Date).Days && x <= (DateTime.MaxValue - date.Date).Days).Select(x => date.Date.AddDays(x));
 		}
 	}
 }
