@@ -29,9 +29,9 @@ namespace DevExpress.Maui.Scheduler {
             TimeZoneSelectedCommand = new Command(ExecuteTimeZoneSelectedCommand);
         }
         /// <summary>
-        /// A null, non-string or blank parameter restores the full list. Any other text keeps zones
-        /// whose display name or region contains it, ignoring case. The result is a deferred query
-        /// over the initial list, not a copy.
+        /// A null or blank parameter restores the full list; another non-string one changes
+        /// nothing. Any other text keeps zones whose display name or region contains it, ignoring
+        /// case. The result is a deferred query over the initial list, not a copy.
         /// </summary>
         void ExecuteFilterTimeZonesCommand(object commandParameter) {
             if(commandParameter == null) {

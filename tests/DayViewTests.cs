@@ -108,7 +108,7 @@ public class DayViewTests {
 
 	[Fact]
 	public void CurrentTimePositionIsNowOnTodaysColumnAfterALayout() {
-		var view = new DayView { Start = DateTime.Today };
+		var view = new DayView { Start = DateTime.Today, VisibleTime = new TimeSpanRange(TimeSpan.Zero, TimeSpan.FromMinutes(1)) };
 		var handler = Views.Connect(view);
 		var positions = new List<double>();
 		view.CurrentTimePositionChanged += (sender, e) => positions.Add(e.Position);

@@ -15,7 +15,7 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 		internal override IList<ICellContainerViewModel> AllCellContainers => containers;
 		/// <summary>
-		/// The slots from the start of today's visible time to now; -1 while now is not shown.
+		/// The slots from the start of today's visible time to now; -1 while today is not shown.
 		/// </summary>
 		public double CurrentTimePosition { get; private set; } = -1;
 		public bool IsTimeIndicatorVisible { get; private set; }
@@ -32,7 +32,7 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 		internal override void UpdateCurrentTime() {
 			DateTime now = Now;
-			CurrentTimePosition = view.ActualVisibleIntervals.Where(x => x.Start <= now && now < x.End)
+			CurrentTimePosition = view.ActualVisibleIntervals.Where(x => x.Start.Date == now.Date)
 				.Select(x => (double)(now - x.Start).Ticks / view.TimeScale.Ticks).DefaultIfEmpty(-1).First();
 			UpdateTimeIndicators();
 			RecalcTimeMarkerVisibility();
