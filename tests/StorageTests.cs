@@ -9,13 +9,7 @@ using Xunit;
 
 static class Data {
     public static readonly DateTime Day = new DateTime(2026, 1, 14);
-    public static AppointmentItem Add(SchedulerDataStorage storage, DateTime start) {
-        var apt = storage.CreateAppointmentItem();
-        apt.Start = start;
-        apt.End = start.AddHours(1);
-        storage.AppointmentItems.Add(apt);
-        return apt;
-    }
+    public static AppointmentItem Add(SchedulerDataStorage storage, DateTime start) => Views.Add(storage, start, TimeSpan.FromHours(1));
     public static AppointmentItem AddPattern(SchedulerDataStorage storage, DateTime start, RecurrenceInfo info = null) {
         var pattern = Add(storage, start);
         pattern.Subject = "p";
@@ -25,8 +19,8 @@ static class Data {
     }
     public static DateTimeRange Hour(DateTime start) => new DateTimeRange(start, start.AddHours(1));
     public static WeekViewHandler Connect(SchedulerDataStorage storage, DateTime start, out WeekView view) {
-        view = new WeekView { DataStorage = storage, Start = start, Handler = new WeekViewHandler() };
-        return (WeekViewHandler)view.Handler;
+        view = new WeekView { DataStorage = storage, Start = start };
+        return (WeekViewHandler)Views.Connect(view);
     }
     public static List<AppointmentItem> Shown(ViewBase view) => view.VisualData.AllCellContainers.SelectMany(x => x.Appointments).Select(x => x.Appointment).ToList();
 }

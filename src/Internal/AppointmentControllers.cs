@@ -42,9 +42,9 @@ namespace DevExpress.Maui.Scheduler.Internal {
         }
         public IEnumerable<AppointmentItem> GetAppointments(object recurrenceInfoId, DateTimeRange interval) {
             AppointmentItem pattern = GetPattern(recurrenceInfoId);
-            IEnumerable<AppointmentItem> exceptions = GetExceptions(recurrenceInfoId);
             if(pattern == null)
                 return Enumerable.Empty<AppointmentItem>();
+            IEnumerable<AppointmentItem> exceptions = GetExceptions(recurrenceInfoId);
             return GetStarts(pattern, interval).Select(x => exceptions.FirstOrDefault(e => e.RecurrenceIndex == x.Key) ?? GetOccurrence(pattern, x.Key, x.Value)).ToList();
         }
         public AppointmentItem GetAppointment(object recurrenceInfoId, int recurrenceIndex) {
