@@ -26,8 +26,9 @@ namespace DevExpress.Maui.Scheduler {
         /// </summary>
         public DateTime End { get; set; } = DateTime.MaxValue;
         /// <summary>
-        /// The start of each occurrence in order, the pattern's own start first. A month or year
-        /// without the start's day uses its last day.
+        /// The start of each occurrence in order, from the pattern's own start on. A weekly rule
+        /// begins on the first of its days on or after it; a month or year without the start's day
+        /// uses its last day.
         /// </summary>
         internal IEnumerable<DateTime> GetStarts(DateTime start) {
             IEnumerable<DateTime> starts = Type == RecurrenceType.Weekly ? GetWeeklyStarts(start) : Enumerable.Range(0, int.MaxValue).Select(n => Type switch {
@@ -45,7 +46,7 @@ namespace DevExpress.Maui.Scheduler {
             WeekDays days = WeekDays == 0 ? DaysHelper.ToWeekDays(start.DayOfWeek) : WeekDays;
             for(int day = 0; ; day++) {
                 DateTime date = start.AddDays(day);
-                if(day == 0 || ((int)start.DayOfWeek + day) / 7 % Interval == 0 && DaysHelper.IsWorkDay(date.DayOfWeek, days))
+                if(((int)start.DayOfWeek + day) / 7 % Interval == 0 && DaysHelper.IsWorkDay(date.DayOfWeek, days))
                     yield return date;
             }
         }

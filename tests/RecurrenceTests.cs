@@ -72,12 +72,13 @@ public class RecurrenceTests {
     [InlineData(RecurrenceType.Monthly, 1, 0, 4, null, "260131 260228 260331 260430")]
     [InlineData(RecurrenceType.Yearly, 1, 0, 3, null, "240229 250228 260228")]
     [InlineData(RecurrenceType.Weekly, 2, (int)(WeekDays.Monday | WeekDays.Thursday), 6, null, "260105 260108 260119 260122 260202 260205")]
+    [InlineData(RecurrenceType.Weekly, 1, (int)WeekDays.WorkDays, 3, null, "260105 260106 260107", "260104")]
     [InlineData(RecurrenceType.Daily, 1, 0, 3, "260120", "260105 260106 260107")]
     [InlineData(RecurrenceType.Daily, 1, 0, 10, "260107", "260105 260106 260107")]
-    public void RulesGiveTheirDatesAndNothingPastTheEnd(RecurrenceType type, int interval, int days, int count, string end, string dates) {
+    public void RulesGiveTheirDatesAndNothingPastTheEnd(RecurrenceType type, int interval, int days, int count, string end, string dates, string start = null) {
         var storage = new SchedulerDataStorage();
         var info = new RecurrenceInfo { Type = type, Interval = interval, WeekDays = (WeekDays)days, OccurrenceCount = count, End = DateTime.ParseExact(end ?? "491231", "yyMMdd", null) };
-        var pattern = Data.AddPattern(storage, DateTime.ParseExact(dates[..6], "yyMMdd", null).AddHours(10), info);
+        var pattern = Data.AddPattern(storage, DateTime.ParseExact(start ?? dates[..6], "yyMMdd", null).AddHours(10), info);
         var years = new DateTimeRange(new DateTime(2024, 1, 1), new DateTime(2028, 1, 1));
         Assert.Equal(dates, string.Join(" ", storage.GetAppointments(years).Select(x => x.Start.ToString("yyMMdd"))));
         Assert.Null(storage.GetOccurrenceOrException(pattern, dates.Split(' ').Length));
