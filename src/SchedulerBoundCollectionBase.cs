@@ -65,6 +65,14 @@ namespace DevExpress.Maui.Scheduler {
                 source.Remove(item.SourceObject);
             OnCollectionChanged(NotifyCollectionChangedAction.Remove, item);
         }
+        protected override void ClearItems() {
+            while(Count > 0)
+                RemoveItem(Count - 1);
+        }
+        protected override void SetItem(int index, T item) {
+            InsertItem(index, item);
+            RemoveItem(index + 1);
+        }
         protected virtual void OnCollectionChanged(NotifyCollectionChangedAction action, T item) {
             Storage.RaiseItemsCollectionChanged(new ItemsCollectionChangedEventArgs(action, new[] { item }));
         }
@@ -85,7 +93,15 @@ namespace DevExpress.Maui.Scheduler {
             PatternController.Reset();
             base.Refresh();
         }
+        /// <summary>
+        /// A removed pattern takes its exceptions and kept occurrences with it.
+        /// </summary>
         protected override void OnCollectionChanged(NotifyCollectionChangedAction action, AppointmentItem item) {
+            if(action == NotifyCollectionChangedAction.Remove && item.Type == AppointmentType.Pattern) {
+                PatternController.Reset(item);
+                foreach(AppointmentItem exception in PatternController.GetExceptions(item.RecurrenceInfoId))
+                    Remove(exception);
+            }
             base.OnCollectionChanged(action, item);
             Storage.QueueApplyChangesForEachView(SchedulerChangeActions.StorageAppointmentsChanged);
         }

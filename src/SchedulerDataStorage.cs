@@ -220,7 +220,7 @@ namespace DevExpress.Maui.Scheduler {
         }
         /// <summary>
         /// The old source is detached before the new one is attached, so a replaced source keeps no
-        /// link to this storage.
+        /// link to this storage. The views then lay out the new source's appointments.
         /// </summary>
         void OnDataSourceChanged(IDataSource oldValue, IDataSource newValue) {
             var newDataSource = newValue as DataSource;
@@ -229,6 +229,7 @@ namespace DevExpress.Maui.Scheduler {
                 oldDataSource.DataStorage = null;
             if(newDataSource != null)
                 newDataSource.DataStorage = this;
+            QueueApplyChangesForEachView(SchedulerChangeActions.StorageAppointmentsChanged);
         }
         void UpdateTimeZones() {
             var operationTimeZone = TimeZone ?? TimeZoneEngine.Local;

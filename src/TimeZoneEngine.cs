@@ -13,7 +13,7 @@ namespace DevExpress.Maui.Scheduler {
             TimeZoneInfo source = TimeZoneInfo.FindSystemTimeZoneById(timeZoneId);
             dateTime = DateTime.SpecifyKind(dateTime, DateTimeKind.Unspecified);
             if(source.IsInvalidTime(dateTime))
-                dateTime = dateTime.AddHours(1);
+                return TimeZoneInfo.ConvertTime(new DateTimeOffset(dateTime, source.GetUtcOffset(dateTime)), OperationTimeZone).DateTime;
             return TimeZoneInfo.ConvertTime(dateTime, source, OperationTimeZone);
         }
     }

@@ -44,7 +44,7 @@ namespace DevExpress.Maui.Scheduler {
                 return;
             }
             ActualTimeZoneInfos = initialTimeZoneInfos.Where(tzi => tzi.DisplayName.Contains(filterText, System.StringComparison.CurrentCultureIgnoreCase) ||
-                tzi.RegionInfo.Contains(filterText, System.StringComparison.CurrentCultureIgnoreCase));
+                tzi.RegionInfo.Contains(filterText, System.StringComparison.OrdinalIgnoreCase));
         }
         /// <summary>
         /// Parameters that are not a TimeZoneViewModel are ignored, and nothing happens without a

@@ -195,10 +195,13 @@ namespace DevExpress.Maui.Scheduler {
 			}
 			if(actions.Contains(SchedulerChangeActions.UpdateAppointmentsLayout)) {
 				// The same list instance is refilled on each update rather than replaced. If
-				// ActualVisibleIntervals is still null, the cache gets an empty interval list.
+				// ActualVisibleIntervals is still null, the cache gets an empty interval list. The
+				// whole visible days are cached too, for cells that cover a whole day.
 				layoutAppointmentsIntervals.Clear();
 				if(ActualVisibleIntervals != null) 
 					layoutAppointmentsIntervals.AddRange(ActualVisibleIntervals);
+				if(VisibleIntervals != null)
+					layoutAppointmentsIntervals.AddRange(VisibleIntervals.Except(layoutAppointmentsIntervals).ToList());
 				layoutAppointmentsCache.UpdateIntervals(layoutAppointmentsIntervals);
 				VisualData.ProcessCells(updateDescriptor);
 				VisualData.InvalidateAppointments();

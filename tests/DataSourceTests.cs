@@ -33,6 +33,9 @@ public class DataSourceTests {
         Assert.Equal("new", Assert.Single(meetings).Subject);
         storage.RemoveAppointment(apt);
         Assert.Empty(meetings);
+        storage.AppointmentItems.Add(storage.CreateAppointmentItem());
+        storage.AppointmentItems.Clear();
+        Assert.Empty(meetings);
     }
 
     [Fact]
@@ -50,9 +53,11 @@ public class DataSourceTests {
     public void ReplacedDataSourceIsDetached() {
         var storage = Bind(new List<Meeting>());
         var old = storage.DataSource;
+        var handler = Data.Connect(storage, day, out WeekView view);
         storage.DataSource = new DataSource { AppointmentsSource = new List<Meeting> { Meeting(2, 9) } };
         Assert.Null(old.DataStorage);
-        Assert.Equal(new object[] { 2 }, storage.AppointmentItems.Select(x => x.Id));
+        handler.RunIdle();
+        Assert.Equal(new object[] { 2 }, Data.Shown(view).Select(x => x.Id));
     }
 
     [Fact]

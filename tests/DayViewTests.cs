@@ -62,9 +62,12 @@ public class DayViewTests {
 	public void ATopRowTimeSetBeforeInitializationIsKept() {
 		var view = new DayView { Start = Monday, TopRowTime = TimeSpan.FromHours(11) };
 		view.WorkTime = new TimeSpanRange(TimeSpan.FromHours(7), TimeSpan.FromHours(15));
-		Views.Connect(view);
+		var handler = Views.Connect(view);
 		Assert.Equal(TimeSpan.FromHours(11), view.TopRowTime);
 		Assert.Equal(22 * view.CellMinHeight, view.VisualData.VerticalScrollOffset);
+		view.VisibleTime = new TimeSpanRange(TimeSpan.FromHours(12), TimeSpan.FromHours(20));
+		handler.RunIdle();
+		Assert.Equal((0, TimeSpan.FromHours(20)), (view.VisualData.VerticalScrollOffset, view.BottomRowTime));
 	}
 
 	[Fact]
@@ -131,8 +134,11 @@ public class DayViewTests {
 		var handler = Views.Connect(view);
 		Assert.Equal(today, Data(view).IsTimeIndicatorVisible);
 		Assert.Equal(today, Data(view).IsTimeMarkerVisible);
+		var changed = new List<string>();
+		Data(view).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 		view.NavigateForward(1);
 		handler.RunIdle();
+		Assert.Equal(today != otherDay, changed.Contains(nameof(DayViewVisualData.IsTimeIndicatorVisible)));
 		Assert.Equal(otherDay, Data(view).IsTimeIndicatorVisible);
 		Assert.Equal(otherDay, Data(view).IsTimeMarkerVisible);
 	}

@@ -34,6 +34,10 @@ public class LayoutTests {
 		Assert.Empty(view.VisualData.AllCellContainers[1].Appointments);
 		Assert.NotNull(Find(view, 8, allDay));
 		Assert.NotNull(Find(view, 9, flagged));
+		AppointmentItem trip = Views.Add(storage, Monday.AddDays(6).AddHours(19), H(24.5));
+		view.VisibleTime = new TimeSpanRange(H(9), H(18));
+		handler.RunIdle();
+		Assert.NotNull(Find(view, 13, trip));
 		view.SnapToCellsMode = SnapToCellsMode.Never;
 		view.ShowAllDayArea = false;
 		handler.RunIdle();

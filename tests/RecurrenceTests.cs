@@ -44,6 +44,9 @@ public class RecurrenceTests {
         storage.RemoveAppointment(held);
         storage.RemoveAppointment(changed);
         Assert.Equal(new[] { 0, 3, 5, 6 }, storage.GetAppointments(week).Select(x => x.RecurrenceIndex).Order());
+        storage.GetOccurrenceOrException(pattern, 3).Type = AppointmentType.ChangedOccurrence;
+        storage.RemoveAppointment(pattern);
+        Assert.Empty(storage.GetAppointments(week));
     }
 
     [Fact]

@@ -93,6 +93,12 @@ public class StorageTests {
         Assert.Equal(new[] { apt }, storage.GetAppointments(Data.Hour(noon)));
     }
 
+    [Fact]
+    public void ATimeInADaylightSavingGapIsTakenAsStandardTime() {
+        var engine = new TimeZoneEngine { OperationTimeZone = TimeZoneInfo.Utc };
+        Assert.Equal(new DateTime(2024, 10, 5, 15, 45, 0), engine.ToOperationTime(new DateTime(2024, 10, 6, 2, 15, 0), "Australia/Lord_Howe"));
+    }
+
     [Theory]
     [InlineData(9, 10, false)]
     [InlineData(11, 12, false)]

@@ -42,6 +42,12 @@ public class ViewModelTests {
 		picker.FilterTimeZonesCommand.Execute("EUROPE/");
 		Assert.NotEmpty(picker.ActualTimeZoneInfos);
 		Assert.All(picker.ActualTimeZoneInfos, x => Assert.StartsWith("Europe/", x.RegionInfo));
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+		picker.FilterTimeZonesCommand.Execute("istanbul");
+		var found = picker.ActualTimeZoneInfos.Select(x => x.RegionInfo).ToList();
+		System.Globalization.CultureInfo.CurrentCulture = culture;
+		Assert.Contains("Europe/Istanbul", found);
 		picker.FilterTimeZonesCommand.Execute(" ");
 		Assert.Equal(zones, picker.ActualTimeZoneInfos);
 		picker.TimeZoneSelectedCommand.Execute(zones[3]);
@@ -63,5 +69,6 @@ public class ViewModelTests {
 		Assert.IsType<MonthRadioGroup>(selector.SelectTemplate(new MonthlyRecurrenceViewModel(), null).CreateContent());
 		Assert.IsType<YearRadioGroup>(selector.SelectTemplate(new YearlyRecurrenceViewModel(), null).CreateContent());
 		Assert.Null(selector.SelectTemplate("daily", null));
+		Assert.Same(selector.SelectTemplate(new DailyRecurrenceViewModel(), null), selector.SelectTemplate(new DailyRecurrenceViewModel(), null));
 	}
 }

@@ -20,8 +20,12 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 		public void EnqueueChangeActions(SchedulerChangeActions actions) {
 			pendingActions |= actions;
-			if(!idleRequested)
-				idleRequested = view.RaiseRequestNativeIdle();
+			if(!idleRequested) {
+				// Set first: a platform that answers at once runs the queue, which clears it.
+				idleRequested = true;
+				if(!view.RaiseRequestNativeIdle())
+					idleRequested = false;
+			}
 		}
 		public void ForceRunAllQueuedActions() {
 			RunQueuedActions();

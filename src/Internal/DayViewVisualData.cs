@@ -17,9 +17,12 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		/// <summary>
 		/// The slots from the start of today's visible time to now; -1 while today is not shown.
 		/// </summary>
-		public double CurrentTimePosition { get; private set; } = -1;
-		public bool IsTimeIndicatorVisible { get; private set; }
-		public bool IsTimeMarkerVisible { get; private set; }
+		public double CurrentTimePosition { get => currentTimePosition; private set => SetProperty(ref currentTimePosition, value, nameof(CurrentTimePosition)); }
+		public bool IsTimeIndicatorVisible { get => isTimeIndicatorVisible; private set => SetProperty(ref isTimeIndicatorVisible, value, nameof(IsTimeIndicatorVisible)); }
+		public bool IsTimeMarkerVisible { get => isTimeMarkerVisible; private set => SetProperty(ref isTimeMarkerVisible, value, nameof(IsTimeMarkerVisible)); }
+		double currentTimePosition = -1;
+		bool isTimeIndicatorVisible;
+		bool isTimeMarkerVisible;
 		internal override void CreateCellContainers(UpdateDescriptor updateDescriptor) {
 			bool showAllDayArea = view.ShowAllDayArea;
 			bool snapToCells = view.SnapToCellsMode == SnapToCellsMode.Always;
@@ -44,7 +47,7 @@ namespace DevExpress.Maui.Scheduler.Internal {
 			IsTimeMarkerVisible = IsVisible(view.TimeMarkerVisibility == TimeMarkerVisibility.Always, view.TimeMarkerVisibility == TimeMarkerVisibility.TodayView);
 		}
 		internal void SetTopRowTime() {
-			double index = (double)(view.TopRowTime - view.ActualVisibleTime.Start).Ticks / view.TimeScale.Ticks;
+			double index = (double)(TopRowTime - view.ActualVisibleTime.Start).Ticks / view.TimeScale.Ticks;
 			VerticalScrollOffset = index * view.CellMinHeight;
 			view.RaiseTopRowTimeChanged(index);
 		}
@@ -55,8 +58,17 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		internal TimeSpan CalcBottomRowTime() {
 			TimeSpanRange visibleTime = view.ActualVisibleTime;
 			long slotCount = view.Height > 0 ? (long)(view.Height / view.CellMinHeight) : (visibleTime.End - visibleTime.Start).Ticks / view.TimeScale.Ticks;
-			TimeSpan bottom = view.TopRowTime + TimeSpan.FromTicks(slotCount * view.TimeScale.Ticks);
+			TimeSpan bottom = TopRowTime + TimeSpan.FromTicks(slotCount * view.TimeScale.Ticks);
 			return bottom < visibleTime.End ? bottom : visibleTime.End;
+		}
+		/// <summary>
+		/// The view's TopRowTime, kept within the visible time.
+		/// </summary>
+		TimeSpan TopRowTime {
+			get {
+				TimeSpanRange visibleTime = view.ActualVisibleTime;
+				return view.TopRowTime < visibleTime.Start ? visibleTime.Start : view.TopRowTime > visibleTime.End ? visibleTime.End : view.TopRowTime;
+			}
 		}
 		DateTime Now => TimeZoneInfo.ConvertTime(DateTime.Now, view.TimeZone ?? TimeZoneInfo.Local);
 		bool IsVisible(bool always, bool todayView) {

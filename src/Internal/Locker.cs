@@ -19,8 +19,9 @@ namespace DevExpress.Maui.Scheduler.Internal {
 		}
 	}
 	/// <summary>
-	/// Calls back each interval until the callback returns false or is collected: the callback is
-	/// held weakly, so the timer ends with the object that keeps it.
+	/// Calls back each interval, on the thread that started it when that thread has a
+	/// synchronization context (a UI thread), until the callback returns false or is collected: the
+	/// callback is held weakly, so the timer ends with the object that keeps it.
 	/// </summary>
 	class TimerWrapper {
 		readonly TimeSpan interval;
@@ -31,7 +32,8 @@ namespace DevExpress.Maui.Scheduler.Internal {
 			this.callback = new WeakReference<Func<bool>>(callback);
 		}
 		public void Start() {
-			timer = new Timer(x => OnTick(), null, interval, interval);
+			SynchronizationContext context = SynchronizationContext.Current;
+			timer = new Timer(x => { if(context != null) context.Post(y => OnTick(), null); else OnTick(); }, null, interval, interval);
 		}
 		void OnTick() {
 			if(!callback.TryGetTarget(out Func<bool> target) || !target())
