@@ -116,6 +116,8 @@ namespace DevExpress.Maui.Scheduler
 		}
 
 		readonly Locker topRowTimeLocker = new Locker();
+		readonly Locker workStartLocker = new Locker();
+		bool isTopRowTimeWorkStart;
 		readonly CustomDayWorkTimesCache customWorkTimesCache = new CustomDayWorkTimesCache();
 		Func<bool> updateCurrentTimePositionRef;
 
@@ -342,8 +344,8 @@ namespace DevExpress.Maui.Scheduler
 		{
 			// TopRowTime defaults to the work start only when it was never set explicitly. A bound
 			// or user-set value is kept.
-			if (!IsSet(TopRowTimeProperty))
-				SetValue(TopRowTimeProperty, WorkTime.Start);
+			if (FollowsWorkStart)
+				SetTopRowTimeToWorkStart(WorkTime.Start);
 
 			base.OnInitialized();
 		}
@@ -385,8 +387,8 @@ namespace DevExpress.Maui.Scheduler
 			base.OnDataStorageChangedCore(oldValue, newValue);
 			// Once the view is initialized, a new data storage resets the top row to the work start
 			// only if TopRowTime was not set explicitly; before that, OnInitialized does it.
-			if (VisualData != null && !IsSet(TopRowTimeProperty))
-				SetValue(TopRowTimeProperty, WorkTime.Start);
+			if (VisualData != null && FollowsWorkStart)
+				SetTopRowTimeToWorkStart(WorkTime.Start);
 		}
 
 		protected override DateTimeRangeCollection CreateInnerVisibleIntervals() => new DateTimeRangeCollection();
@@ -460,9 +462,18 @@ namespace DevExpress.Maui.Scheduler
 			UpdateInnerVisibleWorkTimeCore(ActualVisibleIntervals);
 			SetActualVisibleTime(CalculateActualVisibleTime());
 			RaiseWorkTimeChanged();
-			if (VisualData != null && !IsSet(TopRowTimeProperty))
-				SetValue(TopRowTimeProperty, newValue.Start);
+			if (VisualData != null && FollowsWorkStart)
+				SetTopRowTimeToWorkStart(newValue.Start);
 			Rebuild();
+		}
+		/// <summary>
+		/// True while nobody but the view itself has set TopRowTime.
+		/// </summary>
+		bool FollowsWorkStart => !IsSet(TopRowTimeProperty) || isTopRowTimeWorkStart;
+		void SetTopRowTimeToWorkStart(TimeSpan workStart)
+		{
+			workStartLocker.DoLockedAction(() => SetValue(TopRowTimeProperty, workStart));
+			isTopRowTimeWorkStart = true;
 		}
 		void CacheRangesFromIntervals(CustomWorkTimesCacheBase cache, IList<DateTimeRange> intervals)
 		{
@@ -504,6 +515,8 @@ namespace DevExpress.Maui.Scheduler
 		}
 		void OnTopRowTimeChanged(TimeSpan oldValue, TimeSpan newValue)
 		{
+			if (!workStartLocker.IsLocked)
+				isTopRowTimeWorkStart = false;
 			// Before the first layout there is nothing to scroll. The value stays stored and is
 			// applied by RecreateVisualData.
 			if (VisualData == null)

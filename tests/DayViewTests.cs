@@ -48,6 +48,8 @@ public class DayViewTests {
 		view.WorkTime = new TimeSpanRange(TimeSpan.FromHours(8), TimeSpan.FromHours(17));
 		Views.Connect(view);
 		Assert.Equal(TimeSpan.FromHours(8), view.TopRowTime);
+		view.WorkTime = NineToSix;
+		Assert.Equal(TimeSpan.FromHours(9), view.TopRowTime);
 		var positions = new List<double>();
 		view.TopRowTimeChanged += (sender, e) => positions.Add(e.Position);
 		view.TopRowTime = TimeSpan.FromHours(12);
